@@ -1,0 +1,13 @@
+namespace Alpha.CargaMasiva.Net.DAL.Entities
+{
+    public class EstadoMercaderia
+    {
+        /// <summary>
+        /// ID is 0 until set.
+        /// </summary>
+        public int ID { get; set; }
+
+        public string Descripcion { get; set; }
+
+    }
+}
