@@ -228,9 +228,9 @@ namespace Alpha.CargaMasiva.Net.DAL
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSourceSys.NombreEntidad);
                 _catalogoDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo);
-                // With an Oracle connection an extra "NCM" connection string is loaded as well;
-                // other connection types do not get it.
-                if (v_cxn.Tipo == Tipos.ORACLE)
+                // With a SQL Server or Oracle connection an extra "NCM" connection string is loaded
+                // as well; other connection types do not get it.
+                if (v_cxn.Tipo == Tipos.SQLSERVER || v_cxn.Tipo == Tipos.ORACLE)
                 {
                     v_cxn = v_main.getDatosConexion("NCM");
                     _catalogoDA.setConnectionStringNcm(v_cxn.ConnectionStringNet);
@@ -243,7 +243,7 @@ namespace Alpha.CargaMasiva.Net.DAL
         {
             // Shares the _catarticulosDA slot with the entidades overload, so the first caller
             // decides its connection. Only this overload loads the "NCM" string, and only for
-            // Oracle.
+            // SQL Server or Oracle.
             loadDataSource();
             if (_catarticulosDA == null)
             {
@@ -253,7 +253,7 @@ namespace Alpha.CargaMasiva.Net.DAL
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSource.NombreEntidad);
                 _catarticulosDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo, _myAppInfo);
-                if (v_cxn.Tipo == Tipos.ORACLE)
+                if (v_cxn.Tipo == Tipos.SQLSERVER || v_cxn.Tipo == Tipos.ORACLE)
                 {
                     v_cxn = v_main.getDatosConexion("NCM");
                     _catarticulosDA.setConnectionStringNcm(v_cxn.ConnectionStringNet);
@@ -264,7 +264,7 @@ namespace Alpha.CargaMasiva.Net.DAL
         /////////////////////////////////////////catarticulosDA/////////////////////////////////////////
         public static catarticulosDA getcatarticulosDA(String entidades)
         {
-            // When this overload creates the instance, no "NCM" string is set even for Oracle.
+            // When this overload creates the instance, no "NCM" string is set.
             loadDataSource(entidades);
             if (_catarticulosDA == null)
             {

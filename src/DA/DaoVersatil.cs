@@ -62,7 +62,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                 case Tipos.ACCESS:
                     connection = new OleDbConnection(connectionString);
                     break;
-                case Tipos.SQLSERVER2005:
+                case Tipos.SQLSERVER:
                     connection = new System.Data.SqlClient.SqlConnection(connectionString);
                     break;
                 default:

@@ -37,7 +37,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = con.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoInsert";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -95,7 +95,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = con.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandType = CommandType.StoredProcedure;
                             cmd.CommandText = "sp_Desripcion_AnexoUpdate";
@@ -161,7 +161,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadDynamically";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -217,7 +217,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadDynamically";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -265,7 +265,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandType = CommandType.StoredProcedure;
                             cmd.CommandText = "sp_Desripcion_AnexoLoadDynamically";
@@ -307,7 +307,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadDynamically";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -356,7 +356,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadDynamically";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -404,7 +404,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadDynamically";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -450,7 +450,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadDynamically";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -507,7 +507,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadDynamically";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -563,7 +563,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadDynamically";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -616,7 +616,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadSearch";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -662,7 +662,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadSearch";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -711,7 +711,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadSearch";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -760,7 +760,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadSearch";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -812,7 +812,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadSearch";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -866,7 +866,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadSearch";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -926,7 +926,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = con.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoInsert";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -982,7 +982,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadDynamically";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -1034,7 +1034,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadAll";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -1075,7 +1075,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = con.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoDelete";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -1115,7 +1115,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadByPrimaryKey";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -1153,7 +1153,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadByPrimaryKey";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -1348,7 +1348,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexoLoadDynamically";
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -1409,7 +1409,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = con.CreateCommand())
                     {
 
-                        if (this.tipoConexion == Tipos.SQL)
+                        if (this.tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_Desripcion_AnexodeleteALL";
                             cmd.CommandType = CommandType.StoredProcedure;

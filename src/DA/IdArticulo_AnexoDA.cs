@@ -7,8 +7,8 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 {
 	/// <summary>
 	/// Data access for links between a catalog article and its attached articles, keyed by catalog,
-	/// article and attached article together. Each call opens and disposes its own connection. With
-	/// OleDB it calls stored procedures, and with ODBC it runs inline parameterized SQL. Exceptions
+	/// article and attached article together. Each call opens and disposes its own connection. On
+	/// SQL Server it calls stored procedures, and on Access it runs inline parameterized SQL. Exceptions
 	/// are passed to setError and never rethrown, so callers see only the sentinel return values.
 	/// </summary>
 	public class IdArticulo_AnexoDA : DaoVersatil
@@ -21,12 +21,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 				{				
 					using (System.Data.IDbCommand cmd = conn.CreateCommand())
 					{
-						if (tipoConexion == Tipos.OleDB)
+						if (tipoConexion == Tipos.SQLSERVER)
 						{
 							cmd.CommandText = "sp_IdArticulo_AnexoInsert";
 							cmd.CommandType = System.Data.CommandType.StoredProcedure;
 						}
-						else if (tipoConexion == Tipos.ODBC)
+						else if (tipoConexion == Tipos.ACCESS)
 						{
 							cmd.CommandText = "INSERT INTO [IdArticulo_Anexo] ([IdCatalogo], [IdArticulo], [IdArticulo_Anexo]) VALUES (@IdCatalogo,@IdArticulo,@IdArticulo_Anexo)";
 						}
@@ -35,9 +35,9 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 						cmd.AgregarParametro("@IdArticulo_Anexo", idarticulo_anexo.IdArticulo_Anexo);
 						// Only the stored procedure reports a status, through the @Return output
 						// parameter. A positive status is logged and mapped to -1. Zero or a
-						// negative status is returned as is. The ODBC path returns 0 once the
+						// negative status is returned as is. The Access path returns 0 once the
 						// insert does not throw.
-						if (tipoConexion == Tipos.OleDB)
+						if (tipoConexion == Tipos.SQLSERVER)
 						{
 							var ret = cmd.AgregarParametroOutput("@Return", System.Data.DbType.Int32);
 							cmd.ExecuteNonQuery();
@@ -71,7 +71,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 				{				
 					using (System.Data.IDbCommand cmd = conn.CreateCommand())
 					{
-						if (tipoConexion == Tipos.OleDB)
+						if (tipoConexion == Tipos.SQLSERVER)
 						{
 							cmd.CommandText = "sp_IdArticulo_AnexoUpdate";
 							cmd.CommandType = System.Data.CommandType.StoredProcedure;
@@ -141,12 +141,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 				{				
 					using (System.Data.IDbCommand cmd = conn.CreateCommand())
 					{
-						if (tipoConexion == Tipos.OleDB)
+						if (tipoConexion == Tipos.SQLSERVER)
 						{
 							cmd.CommandText = "sp_IdArticulo_AnexoLoadDynamically";
 							cmd.CommandType = System.Data.CommandType.StoredProcedure;
 						}
-						else if (tipoConexion == Tipos.ODBC)
+						else if (tipoConexion == Tipos.ACCESS)
 						{
 							// A parameter that is NULL makes its condition true. Each null filter
 							// therefore matches any value in that column.
@@ -184,12 +184,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 				{				
 					using (System.Data.IDbCommand cmd = conn.CreateCommand())
 					{
-						if (tipoConexion == Tipos.OleDB)
+						if (tipoConexion == Tipos.SQLSERVER)
 						{
 							cmd.CommandText = "sp_IdArticulo_AnexoLoadAll";
 							cmd.CommandType = System.Data.CommandType.StoredProcedure;
 						}
-						else if (tipoConexion == Tipos.ODBC)
+						else if (tipoConexion == Tipos.ACCESS)
 						{
 							cmd.CommandText = "SELECT [IdCatalogo], [IdArticulo], [IdArticulo_Anexo] FROM [IdArticulo_Anexo]";
 						}
@@ -218,12 +218,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 				{				
 					using (System.Data.IDbCommand cmd = conn.CreateCommand())
 					{
-						if (tipoConexion == Tipos.OleDB)
+						if (tipoConexion == Tipos.SQLSERVER)
 						{
 							cmd.CommandText = "sp_IdArticulo_AnexoDelete";
 							cmd.CommandType = System.Data.CommandType.StoredProcedure;
 						}
-						else if (tipoConexion == Tipos.ODBC)
+						else if (tipoConexion == Tipos.ACCESS)
 						{
 							cmd.CommandText = "DELETE FROM [IdArticulo_Anexo] WHERE [IdCatalogo] = @IdCatalogo AND [IdArticulo] = @IdArticulo AND [IdArticulo_Anexo] = @IdArticulo_Anexo";
 						}
@@ -256,12 +256,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 				{				
 					using (System.Data.IDbCommand cmd = conn.CreateCommand())
 					{
-						if (tipoConexion == Tipos.OleDB)
+						if (tipoConexion == Tipos.SQLSERVER)
 						{
 							cmd.CommandText = "sp_IdArticulo_AnexoLoadByPrimaryKey";
 							cmd.CommandType = System.Data.CommandType.StoredProcedure;
 						}
-						else if (tipoConexion == Tipos.ODBC)
+						else if (tipoConexion == Tipos.ACCESS)
 						{
 							cmd.CommandText = "SELECT [IdCatalogo], [IdArticulo], [IdArticulo_Anexo] FROM [IdArticulo_Anexo] WHERE ([IdCatalogo] = @IdCatalogo) AND ([IdArticulo] = @IdArticulo) AND ([IdArticulo_Anexo] = @IdArticulo_Anexo)";
 						}
@@ -294,12 +294,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 				{				
 					using (System.Data.IDbCommand cmd = conn.CreateCommand())
 					{
-						if (tipoConexion == Tipos.OleDB)
+						if (tipoConexion == Tipos.SQLSERVER)
 						{
 							cmd.CommandText = "sp_IdArticulo_AnexoLoadByPrimaryKey";
 							cmd.CommandType = System.Data.CommandType.StoredProcedure;
 						}
-						else if (tipoConexion == Tipos.ODBC)
+						else if (tipoConexion == Tipos.ACCESS)
 						{
 							cmd.CommandText = "SELECT [IdCatalogo], [IdArticulo], [IdArticulo_Anexo] FROM [IdArticulo_Anexo] WHERE ([IdCatalogo] = @IdCatalogo) AND ([IdArticulo] = @IdArticulo) AND ([IdArticulo_Anexo] = @IdArticulo_Anexo)";
 						}
@@ -364,7 +364,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 				{				
 					using (System.Data.IDbCommand cmd = conn.CreateCommand())
 					{
-						if (tipoConexion == Tipos.OleDB)
+						if (tipoConexion == Tipos.SQLSERVER)
 						{
 							cmd.CommandText = "sp_IdArticulo_AnexoLoadDynamically";
 							cmd.CommandType = System.Data.CommandType.StoredProcedure;
@@ -402,12 +402,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 				{				
 					using (System.Data.IDbCommand cmd = conn.CreateCommand())
 					{
-						if (tipoConexion == Tipos.OleDB)
+						if (tipoConexion == Tipos.SQLSERVER)
 						{
 							cmd.CommandText = "sp_IdArticulo_AnexoLoadDynamically";
 							cmd.CommandType = System.Data.CommandType.StoredProcedure;
 						}
-						else if (tipoConexion == Tipos.ODBC)
+						else if (tipoConexion == Tipos.ACCESS)
 						{
 							cmd.CommandText = "SELECT [IdCatalogo], [IdArticulo], [IdArticulo_Anexo] FROM [IdArticulo_Anexo] WHERE (@IdCatalogo IS NULL OR [IdCatalogo] = @IdCatalogo) AND (@IdArticulo IS NULL OR [IdArticulo] = @IdArticulo) AND (@IdArticulo_Anexo IS NULL OR [IdArticulo_Anexo] = @IdArticulo_Anexo)";
 						}
@@ -444,12 +444,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 				{				
 					using (System.Data.IDbCommand cmd = conn.CreateCommand())
 					{
-						if (tipoConexion == Tipos.OleDB)
+						if (tipoConexion == Tipos.SQLSERVER)
 						{
 							cmd.CommandText = "sp_IdArticulo_AnexoLoadDynamically";
 							cmd.CommandType = System.Data.CommandType.StoredProcedure;
 						}
-						else if (tipoConexion == Tipos.ODBC)
+						else if (tipoConexion == Tipos.ACCESS)
 						{
 							cmd.CommandText = "SELECT [IdCatalogo], [IdArticulo], [IdArticulo_Anexo] FROM [IdArticulo_Anexo] WHERE (@IdCatalogo IS NULL OR [IdCatalogo] = @IdCatalogo) AND (@IdArticulo IS NULL OR [IdArticulo] = @IdArticulo) AND (@IdArticulo_Anexo IS NULL OR [IdArticulo_Anexo] = @IdArticulo_Anexo)";
 						}

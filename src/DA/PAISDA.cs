@@ -25,12 +25,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                         
                         // If tipoConexion is neither MSSQL nor Access, CommandText stays unset and
                         // ExecuteNonQuery throws, so the method returns -1 through the catch.
-                        if (tipoConexion == Tipos.MSSQL)
+                        if (tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_PAISInsert";
                             cmd.CommandType = System.Data.CommandType.StoredProcedure;
                         } 
-                        else if (tipoConexion == Tipos.Access)
+                        else if (tipoConexion == Tipos.ACCESS)
                         {
                             cmd.CommandText = "INSERT INTO [PAIS] ( [id], [descripcion] ) VALUES ( @id, @descripcion )";
 
@@ -44,7 +44,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 
                         // On MSSQL the result comes from the procedure's @Return output parameter
                         // rather than the affected-row count.
-                        if (tipoConexion == Tipos.MSSQL)
+                        if (tipoConexion == Tipos.SQLSERVER)
                         {
                             IDbDataParameter parameter = cmd.AgregarParametroOutput("@Return", DbType.Int32);
                             cmd.ExecuteNonQuery();
@@ -90,12 +90,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (IDbCommand cmd = connection.CreateCommand())
                     {
                         
-                        if (tipoConexion == Tipos.MSSQL)
+                        if (tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_PAISUpdate";
                             cmd.CommandType = System.Data.CommandType.StoredProcedure;
                         } 
-                        else if (tipoConexion == Tipos.Access)
+                        else if (tipoConexion == Tipos.ACCESS)
                         {
                             cmd.CommandText = "UPDATE [PAIS] SET [descripcion] = @descripcion WHERE [id] = @id";
 
@@ -182,12 +182,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (IDbCommand cmd = connection.CreateCommand())
                     {
                         
-                        if (tipoConexion == Tipos.MSSQL)
+                        if (tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_PAISLoadDynamically";
                             cmd.CommandType = System.Data.CommandType.StoredProcedure;
                         } 
-                        else if (tipoConexion == Tipos.Access)
+                        else if (tipoConexion == Tipos.ACCESS)
                         {
                             // A null argument matches every row through "@x IS NULL". Matching is
                             // exact equality, not a partial or LIKE match.
@@ -233,12 +233,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (IDbCommand cmd = connection.CreateCommand())
                     {
                         
-                        if (tipoConexion == Tipos.MSSQL)
+                        if (tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_PAISLoadAll";
                             cmd.CommandType = System.Data.CommandType.StoredProcedure;
                         } 
-                        else if (tipoConexion == Tipos.Access)
+                        else if (tipoConexion == Tipos.ACCESS)
                         {
                             cmd.CommandText = "SELECT [id], [descripcion] FROM [PAIS] order by descripcion";
 
@@ -276,12 +276,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (IDbCommand cmd = connection.CreateCommand())
                     {
                         
-                        if (tipoConexion == Tipos.MSSQL)
+                        if (tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_PAISDelete";
                             cmd.CommandType = System.Data.CommandType.StoredProcedure;
                         } 
-                        else if (tipoConexion == Tipos.Access)
+                        else if (tipoConexion == Tipos.ACCESS)
                         {
                             cmd.CommandText = "DELETE FROM [PAIS] WHERE [id] = @id";
 
@@ -329,12 +329,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (IDbCommand cmd = connection.CreateCommand())
                     {
                         
-                        if (tipoConexion == Tipos.MSSQL)
+                        if (tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_PAISLoadByPrimaryKey";
                             cmd.CommandType = System.Data.CommandType.StoredProcedure;
                         } 
-                        else if (tipoConexion == Tipos.Access)
+                        else if (tipoConexion == Tipos.ACCESS)
                         {
                             cmd.CommandText = "SELECT [id], [descripcion] FROM [PAIS] WHERE ([id] = @id)";
 
@@ -380,12 +380,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                         // Reuses the primary-key load query and checks only whether a row comes
                         // back. On an exception it returns false, so "not found" and "error" look
                         // the same.
-                        if (tipoConexion == Tipos.MSSQL)
+                        if (tipoConexion == Tipos.SQLSERVER)
                         {
                             cmd.CommandText = "sp_PAISLoadByPrimaryKey";
                             cmd.CommandType = System.Data.CommandType.StoredProcedure;
                         } 
-                        else if (tipoConexion == Tipos.Access)
+                        else if (tipoConexion == Tipos.ACCESS)
                         {
                             cmd.CommandText = "SELECT [id], [descripcion] FROM [PAIS] WHERE ([id] = @id)";
 
