@@ -104,16 +104,16 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                             cmd.CommandText = "UPDATE [Desripcion_Anexo] SET [IdCatalogo] = @IdCatalogo,[IdArticulo] = @IdArticulo,[Descripcion_Anexo] = @Descripcion_Anexo WHERE [IdDescripcion] = @IdDescripcion";
 
 
-                        // @IdDescripcion is added first. That suits the named stored procedure,
-                        // but under Access it binds to the first placeholder, [IdCatalogo]. Take
-                        // the ordering into account before moving any of these lines.
-                        cmd.AgregarParametro("@IdDescripcion", desripcion_anexo.IdDescripcion);
-
+                        // @IdDescripcion is added last: the stored procedure binds by name, but
+                        // Access binds by position and its placeholder comes last in the UPDATE.
+                        // Take the ordering into account before moving any of these lines.
                         cmd.AgregarParametro("@IdCatalogo", desripcion_anexo.IdCatalogo);
 
                         cmd.AgregarParametro("@IdArticulo", desripcion_anexo.IdArticulo);
 
                         cmd.AgregarParametro("@Descripcion_Anexo", desripcion_anexo.Descripcion_Anexo);
+
+                        cmd.AgregarParametro("@IdDescripcion", desripcion_anexo.IdDescripcion);
 
 
                         return cmd.ExecuteNonQuery();
@@ -410,7 +410,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                             cmd.CommandType = CommandType.StoredProcedure;
                         }
                         else if (this.tipoConexion == Tipos.ACCESS)
-                            cmd.CommandText = "Desripcion_AnexoLoadDynamically";
+                            cmd.CommandText = this.ObtenerSqlAccess("Desripcion_AnexoLoadDynamically");
 
 
                         cmd.AgregarParametro("@IdDescripcion", DBNull.Value);
@@ -669,7 +669,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                         }
 
                         else if (this.tipoConexion == Tipos.ACCESS)
-                            cmd.CommandText = "Desripcion_AnexoLoadSearch";
+                            cmd.CommandText = this.ObtenerSqlAccess("Desripcion_AnexoLoadSearch");
 
 
                         cmd.AgregarParametro("@IdDescripcion", DBNull.Value);
@@ -1357,12 +1357,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                         else if (this.tipoConexion == Tipos.ACCESS)
                             cmd.CommandText = this.ObtenerSqlAccess("Desripcion_AnexoLoadDynamically");
 
+                        cmd.AgregarParametro("@IdDescripcion", DBNull.Value);
                         cmd.AgregarParametro("@IdCatalogo", idCatalogo);
                         // The parameter is spelled @idArticulo. Stored procedure names match
                         // without regard to case here, while under Access binding is by position,
                         // not by name.
                         cmd.AgregarParametro("@idArticulo", idArticulo);
-                        cmd.AgregarParametro("@IdDescripcion", DBNull.Value);
                         cmd.AgregarParametro("@Descripcion_Anexo", DBNull.Value);
 
                         var reader = cmd.ExecuteReader();

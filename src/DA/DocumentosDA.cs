@@ -154,9 +154,9 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var cmd = conn.CreateCommand())
                     {
                         cmd.CommandText = "UPDATE TipoDocumento SET Nombre=@Nombre,CodigoMaria=@CodigoMaria WHERE Id=@Id";
-                        cmd.AgregarParametro("@Id", tipoDocumento.Id);
                         cmd.AgregarParametro("@Nombre", tipoDocumento.Nombre);
                         cmd.AgregarParametro("@CodigoMaria", tipoDocumento.CodigoMaria);
+                        cmd.AgregarParametro("@Id", tipoDocumento.Id);
                         cmd.ExecuteNonQuery();
                     }
                 }
@@ -208,7 +208,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                         FROM Documentos AS d INNER JOIN TipoDocumento AS td ON d.TipoDocumentoId=td.Id 
                         INNER JOIN DocumentosArticulos AS da ON d.Id=da.IdDocumento 
                         WHERE @NroArticulo IS NULL OR @NroArticulo='' OR IDARTICULO LIKE '%'+@NroArticulo+'%'";
-                        cmd.AgregarParametro("@NroArticulo", nroArticulo);
+                        cmd.AgregarParametro("@NroArticulo", (object)nroArticulo ?? DBNull.Value);
                         var lis = new List<Documento>();
                         using (var dr = cmd.ExecuteReader())
                         {
@@ -282,9 +282,9 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                                 // Values are positional: catalogue id, article id, then the
                                 // document id obtained above.
                                 cmd.CommandText = "INSERT INTO DocumentosArticulos VALUES (@IdCatalogo,@IdArticulo,@IdDocumento)";
-                                cmd.AgregarParametro("@IdDocumento", nroDoc);
                                 cmd.AgregarParametro("@IdCatalogo", idArt.Key);
                                 cmd.AgregarParametro("@IdArticulo", idArt.Value);
+                                cmd.AgregarParametro("@IdDocumento", nroDoc);
                                 cmd.ExecuteNonQuery();
                             }
                         }
@@ -318,13 +318,13 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                             cmd.Transaction = tran;
                             cmd.CommandText = @"UPDATE Documentos SET TipoDocumentoId=@TipoDocumentoId,Numero=@Numero,Descripcion=@Descripcion,
                         FechaVencimiento=@FechaVencimiento,Ncm=@Ncm,Descripcion2=@Descripcion2 WHERE Id=@Id";
-                            cmd.AgregarParametro("@Id", documento.Id);
                             cmd.AgregarParametro("@TipoDocumentoId", documento.TipoDocumentoId);
                             cmd.AgregarParametro("@Numero", documento.Numero);
                             cmd.AgregarParametro("@Descripcion", documento.Descripcion);
                             cmd.AgregarParametro("@FechaVencimiento", documento.FechaVencimiento);
                             cmd.AgregarParametro("@Ncm", documento.Ncm ?? "");
                             cmd.AgregarParametro("@Descripcion2", documento.Descripcion2);
+                            cmd.AgregarParametro("@Id", documento.Id);
                             cmd.ExecuteNonQuery();
                         }
                         using (var cmd = conn.CreateCommand())
@@ -345,9 +345,9 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                             {
                                 cmd.Transaction = tran;
                                 cmd.CommandText = "INSERT INTO DocumentosArticulos VALUES (@IdCatalogo,@IdArticulo,@IdDocumento)";
-                                cmd.AgregarParametro("@IdDocumento", documento.Id);
                                 cmd.AgregarParametro("@IdCatalogo", idArt.Key);
                                 cmd.AgregarParametro("@IdArticulo", idArt.Value);
+                                cmd.AgregarParametro("@IdDocumento", documento.Id);
                                 cmd.ExecuteNonQuery();
                             }
                         }

@@ -102,8 +102,8 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 
                         }
                     
-                        cmd.AgregarParametro("@id", pais.id);
                         cmd.AgregarParametro("@descripcion", pais.descripcion);
+                        cmd.AgregarParametro("@id", pais.id);
 
 
                         return cmd.ExecuteNonQuery();

@@ -105,8 +105,8 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     // The "Comodin=1" filter keeps a rename from touching a non-wildcard licence
                     // row that shares the same position.
                     cmd.CommandText = "update LNAPosicionesRes5 set posicion=@comodinNuevo where posicion=@comodinViejo and Comodin=1";
-                    cmd.AgregarParametro("@comodinViejo", comodinAModificar);
                     cmd.AgregarParametro("@comodinNuevo", nuevoComodin);
+                    cmd.AgregarParametro("@comodinViejo", comodinAModificar);
 
                     cmd.ExecuteNonQuery();
                 }

@@ -138,11 +138,6 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                         }
 
                         IDbDataParameter param = cmd.CreateParameter();
-                        param.ParameterName = "@idcatalogo";
-                        param.Value = catalogo.idcatalogo;
-                        cmd.Parameters.Add(param);
-
-                        param = cmd.CreateParameter();
                         param.ParameterName = "@descripcion";
                         param.Value = catalogo.descripcion;
                         cmd.Parameters.Add(param);
@@ -150,6 +145,11 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                         param = cmd.CreateParameter();
                         param.ParameterName = "@sufijoAA";
                         param.Value = catalogo.sufijoAA;
+                        cmd.Parameters.Add(param);
+
+                        param = cmd.CreateParameter();
+                        param.ParameterName = "@idcatalogo";
+                        param.Value = catalogo.idcatalogo;
                         cmd.Parameters.Add(param);
 
                         return cmd.ExecuteNonQuery();

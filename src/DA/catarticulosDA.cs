@@ -148,8 +148,8 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                         WHERE cat.IdCatalogo=@IdCatalogo AND cat.ncm=@Ncm
                         AND NOT EXISTS (SELECT * FROM IntervencionesCatarticulos AS ic WHERE cat.IdCatalogo=ic.IdCatalogo AND cat.IDARTICULO=ic.IdArticulo AND ic.IdIntervencion=@IdIntervencion)";
                         command.AgregarParametro("@IdCatalogo", idCatalogo);
-                        command.AgregarParametro("@Ncm", ncm);
                         command.AgregarParametro("@IdIntervencion", idIntervencion);
+                        command.AgregarParametro("@Ncm", ncm);
                         command.ExecuteNonQuery();
                     }
                 }
@@ -253,9 +253,9 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     WHERE (@IdCatalogo IS NULL OR @IdCatalogo='' OR IdCatalogo=@IdCatalogo) 
                     AND (@NroArticulo IS NULL OR @NroArticulo='' OR IDARTICULO LIKE '%'+@NroArticulo+'%')
                     AND (@Ncm IS NULL OR @Ncm='' OR ncm=@Ncm)";
-                        command.AgregarParametro("@IdCatalogo", idCatalogo);
-                        command.AgregarParametro("@NroArticulo", nroArticulo);
-                        command.AgregarParametro("@Ncm", ncm);
+                        command.AgregarParametro("@IdCatalogo", idCatalogo ?? "");
+                        command.AgregarParametro("@NroArticulo", nroArticulo ?? "");
+                        command.AgregarParametro("@Ncm", ncm ?? "");
                         List<catarticulos> lst = new List<catarticulos>();
                         using (IDataReader dr = command.ExecuteReader())
                         {
@@ -332,18 +332,18 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                             // rejects it on a connection with an open transaction.
                             command.Transaction = t;
                             command.CommandText = "update catarticulos set IdCatalogo=@nuevoCatalogo where IdCatalogo=@catalogo and IDARTICULO=@articulo";
+                            command.AgregarParametro("@nuevoCatalogo", idNuevoCatalogo);
                             command.AgregarParametro("@catalogo", item.Key);
                             command.AgregarParametro("@articulo", item.Value);
-                            command.AgregarParametro("@nuevoCatalogo", idNuevoCatalogo);
                             command.ExecuteNonQuery();
                         }
                         using (IDbCommand command = connection.CreateCommand())
                         {
                             command.Transaction = t;
                             command.CommandText = "update articulo_informacion set idcatalogo=@nuevoCatalogo where idcatalogo=@catalogo and idarticulo=@articulo";
+                            command.AgregarParametro("@nuevoCatalogo", idNuevoCatalogo);
                             command.AgregarParametro("@catalogo", item.Key);
                             command.AgregarParametro("@articulo", item.Value);
-                            command.AgregarParametro("@nuevoCatalogo", idNuevoCatalogo);
                             command.ExecuteNonQuery();
                         }
                     }
@@ -474,7 +474,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                             command.CommandText = sql;
                             // The parameter is always added, even when no catalogue clause uses
                             // it.
-                            command.AgregarParametro("@IDCATALOGO", idcatalogo);
+                            command.AgregarParametro("@IDCATALOGO", idcatalogo ?? "");
                             // The timeout is 600 seconds, because the query runs correlated
                             // subqueries for every article in every catalogue.
                             command.CommandTimeout = 600;
@@ -966,7 +966,7 @@ Case WHEN BK.NCM is not null then '*' END as BDCapital
                                 sql = string.Format(sql, nombreCatalogos, nombreNcm);
                                 command.CommandText = sql;
                                 command.AgregarParametro("@IdArticulo", idArticulo);
-                                command.AgregarParametro("@IdCatalogo", idCatalogo);
+                                command.AgregarParametro("@IdCatalogo", idCatalogo ?? "");
                                 if (top > 0)
                                 {
                                     command.AgregarParametro("@Top", top);
@@ -1209,7 +1209,7 @@ from ncm where posicion_arancelaria = c.ncm ) as ListaIntervencionesNCM)
                                 // columns cannot use an index.
                                 command.CommandTimeout = 120;
                                 command.AgregarParametro("@desc", desc);
-                                command.AgregarParametro("@IdCatalogo", idCatalogo);
+                                command.AgregarParametro("@IdCatalogo", idCatalogo ?? "");
                                 if (top > 0)
                                 {
                                     command.AgregarParametro("@Top", top);
@@ -1352,7 +1352,7 @@ Case WHEN BK.NCM is not null then '*' END as BDCapital
                         {
                             command.AgregarParametro("@Top", top);
                         }
-                        command.AgregarParametro("@IdCatalogo", idCatalogo);
+                        command.AgregarParametro("@IdCatalogo", idCatalogo ?? "");
                         command.AgregarParametro("@observ", observ);
                         IDataReader dr = command.ExecuteReader();
                         while (dr.Read())
@@ -1863,6 +1863,7 @@ Case WHEN BK.NCM is not null then '*' END as BDCapital
                         outputParameter.ParameterName = "@Return";
                         outputParameter.DbType = DbType.Int32;
                         outputParameter.Direction = ParameterDirection.ReturnValue;
+                        command.Parameters.Add(outputParameter);
                         command.ExecuteNonQuery();
                         // A positive procedure return code is treated as failure and logged. Zero
                         // or a negative value is returned to the caller.
@@ -1963,8 +1964,6 @@ Case WHEN BK.NCM is not null then '*' END as BDCapital
                     command.AgregarParametro("@IdNormasOrigenNCM", catarticulos.IdNormasOrigenNCM);
                     command.AgregarParametro("@IdNormasOrigenNALADISA", catarticulos.IdNormasOrigenNALADISA);
                     }
-                    command.AgregarParametro("@IdNormasOrigenNCM", catarticulos.IdNormasOrigenNCM);
-                    command.AgregarParametro("@IdNormasOrigenNALADISA", catarticulos.IdNormasOrigenNALADISA);
                     return command.ExecuteNonQuery();
                 }
                 }
@@ -2340,6 +2339,8 @@ Case WHEN BK.NCM is not null then '*' END as BDCapital
                 catarticulos.ncm = dr["ncm"].ToString();
             if (!Convert.IsDBNull(dr["IdUnidad"]))
                 catarticulos.IdUnidad = dr["IdUnidad"].ToString();
+            if (!Convert.IsDBNull(dr["Cantidad"]))
+                catarticulos.Cantidad = Convert.ToDouble(dr["Cantidad"]);
             if (!Convert.IsDBNull(dr["Preciounitario"]))
                 catarticulos.Preciounitario = Convert.ToDouble(dr["Preciounitario"]);
             if (!Convert.IsDBNull(dr["Estadistica"]))

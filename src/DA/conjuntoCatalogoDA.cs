@@ -105,8 +105,8 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     using (var command = connection.CreateCommand())
                     {
                         command.CommandText = "UPDATE conjuntoCat SET Descripcion=@Descripcion WHERE Id=@Id";
-                        command.AgregarParametro("@Id", id);
                         command.AgregarParametro("@Descripcion", descripcion);
+                        command.AgregarParametro("@Id", id);
 
                         command.ExecuteNonQuery();
                     }

@@ -24,12 +24,13 @@ namespace Alpha.CargaMasiva.Net.DAL.Tests
             {
                 if (_motor != null)
                     return;
-                _motor = new TSqlEngine();
-                string dir = Path.GetDirectoryName(typeof(ServidorPrueba).Assembly.Location);
-                _motor.EjecutarScript(File.ReadAllText(Path.Combine(dir, "Database", "schema.sql")));
+                // The base directory, not the assembly's location: xunit may run a shadow copy.
+                var motor = new TSqlEngine();
+                motor.EjecutarScript(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Database", "schema.sql")));
                 int puerto = int.Parse(ConfigurationManager.AppSettings["puertoStandIn"]);
-                _servidor = new TdsServer(() => _motor.AbrirSesion(), puerto, "SQLEXPRESS");
+                _servidor = new TdsServer(() => motor.AbrirSesion(), puerto, "SQLEXPRESS");
                 _servidor.Iniciar();
+                _motor = motor;
                 SqlFactoryDA.set_myAppInfo("PruebasDAL");
             }
         }
