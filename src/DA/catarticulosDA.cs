@@ -979,7 +979,7 @@ Case WHEN BK.NCM is not null then '*' END as BDCapital
                                 // On Access the caller's term is wrapped in % here, because the
                                 // stored Access SQL expects a ready LIKE pattern.
                                 command.AgregarParametro("@IdArticulo", "%" + idArticulo + "%");
-                                command.AgregarParametro("@IdCatalogo", idCatalogo);
+                                command.AgregarParametro("@IdCatalogo", idCatalogo ?? "");
                                 dr = command.ExecuteReader();
                                 break;
                         }
@@ -1220,7 +1220,7 @@ from ncm where posicion_arancelaria = c.ncm ) as ListaIntervencionesNCM)
                                 command.CommandText = ObtenerSqlAccess("catarticulos_DescripcionAnexoLoadByDescripcion");
                                 // Access receives a %-wrapped pattern, as in the article search.
                                 command.AgregarParametro("@desc", "%" + desc + "%");
-                                command.AgregarParametro("@IdCatalogo", idCatalogo);
+                                command.AgregarParametro("@IdCatalogo", idCatalogo ?? "");
                                 dr = command.ExecuteReader();
                                 break;
                         }

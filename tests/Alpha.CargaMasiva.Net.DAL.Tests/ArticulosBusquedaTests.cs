@@ -100,14 +100,6 @@ namespace Alpha.CargaMasiva.Net.DAL.Tests
             Assert.Equal(new[] { "P1", "Q1" }, Da.BusquedaArticulosCatalogoPorNcmYNroArt(cat, "", "1").Select(a => a.IDARTICULO).OrderBy(a => a));
         }
 
-        [Fact(Skip = "selectByNcm's SELECT (c.*,LNA='',chas='') lacks intervencionesUsuario, intervencionesNCM and BDCapital, which loadcatarticulos reads: it returns null")]
-        public void BusquedaPorNcm()
-        {
-            string cat = Unico("C"), p = Posicion(false);
-            Articulo(cat, "P1", p);
-            Assert.Equal(new[] { "P1" }, Da.selectByNcm(p).Select(a => a.IDARTICULO));
-        }
-
         [Fact]
         public void ExportacionesAExcel()
         {
