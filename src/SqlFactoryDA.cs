@@ -9,8 +9,9 @@ namespace Alpha.CargaMasiva.Net.DAL
 {
     /// <summary>
     /// Hands out one shared instance per data-access class, created on first request and reused for
-    /// the life of the process. Creation is not locked, so two threads arriving at the same time
-    /// can each build an instance.
+    /// the life of the process. An instance is stored only once its connection data is set, so a
+    /// failed lookup is tried again on the next request. Creation is not locked, so two threads
+    /// arriving at the same time can each build an instance.
     /// </summary>
     public static class SqlFactoryDA
     {
@@ -123,10 +124,10 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource();
             if(_intervencionDA ==null)
             {
-                _intervencionDA = new IntervencionDA();
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSource.NombreEntidad);
+                _intervencionDA = new IntervencionDA();
                 _intervencionDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo);                
             }
             return _intervencionDA;
@@ -138,11 +139,10 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource();
             if (_documentosDA == null)
             {
-                _documentosDA = new DocumentosDA();
-
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSource.NombreEntidad);
+                _documentosDA = new DocumentosDA();
                 _documentosDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo, _myAppInfo);
             }
             return _documentosDA;
@@ -154,11 +154,10 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource();
             if (_conjuntoCatalogoDA == null)
             {
-                _conjuntoCatalogoDA = new conjuntoCatalogoDA();
-
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSource.NombreEntidad);
+                _conjuntoCatalogoDA = new conjuntoCatalogoDA();
                 _conjuntoCatalogoDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo, _myAppInfo);
             }
             return _conjuntoCatalogoDA;
@@ -170,16 +169,17 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource();
             if (_reporteNCMDA == null)
             {
-                _reporteNCMDA = new ReporteNCMDA();
+                ReporteNCMDA reporteNCMDA = new ReporteNCMDA();
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 //Internos: Repositorio de Catalogos, por lo tanto su CXN WEB y por default "SQL"
                 v_cxn = v_main.getDatosConexion("INTERNOS");
-                _reporteNCMDA.setConnectionStringInternos(v_cxn.ConnectionStringNet);
+                reporteNCMDA.setConnectionStringInternos(v_cxn.ConnectionStringNet);
                 //Recupero conexion NCM ya que puede ser WEB u ORACLE
                 v_cxn = v_main.getDatosConexion("NCM");
-                _reporteNCMDA.setConnectionStringNcm(v_cxn.ConnectionStringNet);
-                _reporteNCMDA.setConnection(getConnection());
+                reporteNCMDA.setConnectionStringNcm(v_cxn.ConnectionStringNet);
+                reporteNCMDA.setConnection(getConnection());
+                _reporteNCMDA = reporteNCMDA;
             }
             return _reporteNCMDA;
         }
@@ -206,9 +206,9 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource();
             if (_catalogoDA == null)
             {
-                _catalogoDA = new catalogoDA();
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn = v_main.getDatosConexion(_dataSource.NombreEntidad);
+                _catalogoDA = new catalogoDA();
                 _catalogoDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo, _myAppInfo);
             }
             return _catalogoDA;
@@ -223,18 +223,19 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource(entidades);
             if (_catalogoDA == null)
             {
-                _catalogoDA = new catalogoDA();
+                catalogoDA catalogoDA = new catalogoDA();
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSourceSys.NombreEntidad);
-                _catalogoDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo);
+                catalogoDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo);
                 // With a SQL Server or Oracle connection an extra "NCM" connection string is loaded
                 // as well; other connection types do not get it.
                 if (v_cxn.Tipo == Tipos.SQLSERVER || v_cxn.Tipo == Tipos.ORACLE)
                 {
                     v_cxn = v_main.getDatosConexion("NCM");
-                    _catalogoDA.setConnectionStringNcm(v_cxn.ConnectionStringNet);
+                    catalogoDA.setConnectionStringNcm(v_cxn.ConnectionStringNet);
                 }
+                _catalogoDA = catalogoDA;
             }
             return _catalogoDA;
         }
@@ -247,17 +248,18 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource();
             if (_catarticulosDA == null)
             {
-                _catarticulosDA = new catarticulosDA();
+                catarticulosDA catarticulosDA = new catarticulosDA();
 
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSource.NombreEntidad);
-                _catarticulosDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo, _myAppInfo);
+                catarticulosDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo, _myAppInfo);
                 if (v_cxn.Tipo == Tipos.SQLSERVER || v_cxn.Tipo == Tipos.ORACLE)
                 {
                     v_cxn = v_main.getDatosConexion("NCM");
-                    _catarticulosDA.setConnectionStringNcm(v_cxn.ConnectionStringNet);
+                    catarticulosDA.setConnectionStringNcm(v_cxn.ConnectionStringNet);
                 }
+                _catarticulosDA = catarticulosDA;
             }
             return _catarticulosDA;
         }
@@ -268,9 +270,9 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource(entidades);
             if (_catarticulosDA == null)
             {
-                _catarticulosDA = new catarticulosDA();
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn = v_main.getDatosConexion(_dataSourceSys.NombreEntidad);
+                _catarticulosDA = new catarticulosDA();
                 _catarticulosDA.setConnection(v_cxn.ConnectionStringNet ,v_cxn.Tipo);
             }
             return _catarticulosDA;
@@ -281,10 +283,10 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource();
             if (_subItemsDA == null)
             {
-                _subItemsDA = new SubItemsDA();
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSource.NombreEntidad);
+                _subItemsDA = new SubItemsDA();
                 _subItemsDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo);
             }
             return _subItemsDA;
@@ -296,9 +298,9 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource(entidades);
             if (_subItemsRetDA == null)
             {
-                _subItemsRetDA = new SubItemsRETDA();
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn = v_main.getDatosConexion(_dataSourceSys.NombreEntidad);
+                _subItemsRetDA = new SubItemsRETDA();
                 _subItemsRetDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo);
             }
             return _subItemsRetDA;
@@ -311,10 +313,10 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource();
             if (_desripcion_anexoDA == null)
             {
-                _desripcion_anexoDA = new Desripcion_AnexoDA();
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSource.NombreEntidad);
+                _desripcion_anexoDA = new Desripcion_AnexoDA();
                 _desripcion_anexoDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo, _myAppInfo);
             }
             return _desripcion_anexoDA;
@@ -325,10 +327,10 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource(entidades);
             if (_desripcion_anexoDA == null)
             {
-                _desripcion_anexoDA = new Desripcion_AnexoDA();
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSourceSys.NombreEntidad);
+                _desripcion_anexoDA = new Desripcion_AnexoDA();
                 _desripcion_anexoDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo);
             }
             return _desripcion_anexoDA;
@@ -341,10 +343,10 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource();
             if (_idarticulo_anexoDA == null)
             {
-                _idarticulo_anexoDA = new IdArticulo_AnexoDA();
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSource.NombreEntidad);
+                _idarticulo_anexoDA = new IdArticulo_AnexoDA();
                 _idarticulo_anexoDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo, _myAppInfo);
             }
             return _idarticulo_anexoDA;
@@ -355,10 +357,10 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource(entidades);
             if (_idarticulo_anexoDA == null)
             {
-                _idarticulo_anexoDA = new IdArticulo_AnexoDA();
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSourceSys.NombreEntidad);
+                _idarticulo_anexoDA = new IdArticulo_AnexoDA();
                 _idarticulo_anexoDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo);
             }
             return _idarticulo_anexoDA;
@@ -396,10 +398,10 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource();
             if (_paisDA == null)
             {
-                _paisDA = new PAISDA();
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSource.NombreEntidad);
+                _paisDA = new PAISDA();
                 _paisDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo);
             }
             return _paisDA;
@@ -410,11 +412,10 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource(entidades);
             if (_paisDA == null)
             {
-                _paisDA = new PAISDA();
-
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSourceSys.NombreEntidad);
+                _paisDA = new PAISDA();
                 _paisDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo);
             }
             return _paisDA;
@@ -425,11 +426,10 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource();
             if (_otrosDA == null)
             {
-                _otrosDA = new OtrosDA();
-
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSource.NombreEntidad);
+                _otrosDA = new OtrosDA();
                 _otrosDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo);
             }
             return _otrosDA;
@@ -464,8 +464,6 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource();
             if (_PosicionDA == null)
             {
-                _PosicionDA = new PosicionArancelariaDA();
-
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 // The "NCM" entity is used here instead of the default data source.
@@ -473,6 +471,7 @@ namespace Alpha.CargaMasiva.Net.DAL
                 v_cxn = v_main.getDatosConexion("NCM");
                 // No uso el _dataSource.NombreEntidad: es util para todo esquema ya que el 
                 //                                      repositorio NCM es de Daminet
+                _PosicionDA = new PosicionArancelariaDA();
                 _PosicionDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo, _myAppInfo);
             }
             return _PosicionDA;
@@ -483,10 +482,10 @@ namespace Alpha.CargaMasiva.Net.DAL
             loadDataSource();
             if (_cataHistoricoDA == null)
             {
-                _cataHistoricoDA = new cataHistoricoDA();
                 DamNetMain v_main = new DamNetMain();
                 DatosConexionNet v_cxn;
                 v_cxn = v_main.getDatosConexion(_dataSource.NombreEntidad);
+                _cataHistoricoDA = new cataHistoricoDA();
                 _cataHistoricoDA.setConnection(v_cxn.ConnectionStringNet, v_cxn.Tipo, _myAppInfo);
             }
             return _cataHistoricoDA;

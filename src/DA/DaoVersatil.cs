@@ -69,8 +69,9 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     throw new InvalidOperationException("No se puede crear una conexión del tipo de datos provisto");
             }
             // Opening here means a bad connection string fails inside the caller's try block and
-            // is logged there.
-            connection.Open();
+            // is logged there; the connection that failed to open is disposed first.
+            try { connection.Open(); }
+            catch { connection.Dispose(); throw; }
             return connection;
         }
 

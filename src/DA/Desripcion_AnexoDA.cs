@@ -968,7 +968,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 
 		/// <summary>
 		/// Every argument is passed as it is, so a null string reaches the procedure as no value
-		/// rather than DBNull. Under Access no command text is set.
+		/// rather than DBNull.
 		/// </summary>
 		public List<Desripcion_Anexo> selectBy(int iddescripcion, string idcatalogo, string idarticulo, string descripcion_anexo)
 		{
@@ -987,6 +987,8 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                             cmd.CommandText = "sp_Desripcion_AnexoLoadDynamically";
                             cmd.CommandType = CommandType.StoredProcedure;
                         }
+                        else if (this.tipoConexion == Tipos.ACCESS)
+                            cmd.CommandText = this.ObtenerSqlAccess("Desripcion_AnexoLoadDynamically");
 
 
                         // Unlike the other overloads, iddescripcion is always sent as a real value
@@ -1020,8 +1022,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 		}
 
 		/// <summary>
-		/// Only SQL Server sets a command text. Under Access the command runs with empty text,
-		/// fails, and the list comes back empty through setError.
+		/// On error the list comes back empty through setError.
 		/// </summary>
 		public List<Desripcion_Anexo> selectAll()
 		{
@@ -1039,6 +1040,8 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                             cmd.CommandText = "sp_Desripcion_AnexoLoadAll";
                             cmd.CommandType = CommandType.StoredProcedure;
                         }
+                        else if (this.tipoConexion == Tipos.ACCESS)
+                            cmd.CommandText = "SELECT [IdDescripcion], [IdCatalogo], [IdArticulo], [Descripcion_Anexo] FROM [Desripcion_Anexo]";
 
                         var reader = cmd.ExecuteReader();
 
@@ -1062,8 +1065,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 
 
 		/// <summary>
-		/// This returns the affected row count, or -1 on error. Under Access no command text is
-		/// set, so the call ends up in the catch block.
+		/// This returns the affected row count, or -1 on error.
 		/// </summary>
 		public int deleteById(int iddescripcion)
 		{
@@ -1080,6 +1082,8 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                             cmd.CommandText = "sp_Desripcion_AnexoDelete";
                             cmd.CommandType = CommandType.StoredProcedure;
                         }
+                        else if (this.tipoConexion == Tipos.ACCESS)
+                            cmd.CommandText = "DELETE FROM [Desripcion_Anexo] WHERE [IdDescripcion] = @IdDescripcion";
 
                         cmd.AgregarParametro("@IdDescripcion", iddescripcion);
 
@@ -1120,6 +1124,8 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                             cmd.CommandText = "sp_Desripcion_AnexoLoadByPrimaryKey";
                             cmd.CommandType = CommandType.StoredProcedure;
                         }
+                        else if (this.tipoConexion == Tipos.ACCESS)
+                            cmd.CommandText = "SELECT [IdDescripcion], [IdCatalogo], [IdArticulo], [Descripcion_Anexo] FROM [Desripcion_Anexo] WHERE [IdDescripcion] = @IdDescripcion";
 
 
                         cmd.AgregarParametro("@IdDescripcion", iddescripcion);
@@ -1158,6 +1164,8 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                             cmd.CommandText = "sp_Desripcion_AnexoLoadByPrimaryKey";
                             cmd.CommandType = CommandType.StoredProcedure;
                         }
+                        else if (this.tipoConexion == Tipos.ACCESS)
+                            cmd.CommandText = "SELECT [IdDescripcion], [IdCatalogo], [IdArticulo], [Descripcion_Anexo] FROM [Desripcion_Anexo] WHERE [IdDescripcion] = @IdDescripcion";
 
 
                         cmd.AgregarParametro("@IdDescripcion", iddescripcion);
@@ -1217,8 +1225,7 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
         }
         /// <summary>
         /// This runs one of the insert, update or delete procedures against the fixed connection
-        /// string. Errors are written only to the local ObjError, which is dropped when the method
-        /// returns, so callers get no sign that a call failed.
+        /// string. An undefined option or a database error is thrown to the caller.
         /// </summary>
         public void Actualizacion(Desripcion_Anexo objDescripcion_Anexos, TipoActualizacion OpcionActualizacion)
         {
@@ -1238,13 +1245,12 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                     case TipoActualizacion.Eliminar:
                         sqlText = "sp_Desripcion_AnexoDelete";
                         break;
-                    // With an undefined option, sqlText stays empty and execution still goes on.
-                    // The command then fails inside the try block and ObjError is overwritten with
-                    // that exception's message.
+                    // An undefined option is thrown with this message before any connection is
+                    // opened.
                     default:
                         ObjError.CodigoError = -1;
                         ObjError.MensajeError = "Opcion de Actualizacion No Definida. Objeto CEmpresas. Metodo Actualizacion";
-                        break;
+                        throw new Exception(ObjError.MensajeError);
                 }
                 // Each call replaces the shared protected fields. Two calls running at once on the
                 // same instance would overwrite each other's connection and command.
@@ -1253,9 +1259,9 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                 ObjParam = new SqlParameter();
                 Objcommand.CommandType = CommandType.StoredProcedure;
 
-                // Only catalogue, article and description are sent; @IdDescripcion is never added.
-                // The procedures called with that parameter elsewhere in this class therefore get
-                // no value for it from this method.
+                // @IdDescripcion is the key that the update and delete procedures target; the
+                // insert procedure overwrites it.
+                Objcommand.Parameters.AddWithValue("@IdDescripcion", objDescripcion_Anexos.IdDescripcion);
                 Objcommand.Parameters.AddWithValue("@IdCatalogo", objDescripcion_Anexos.IdCatalogo);
                 Objcommand.Parameters.AddWithValue("@IdArticulo", objDescripcion_Anexos.IdArticulo);
                 Objcommand.Parameters.AddWithValue("@Descripcion_Anexo", objDescripcion_Anexos.Descripcion_Anexo);
@@ -1274,6 +1280,8 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
             {
                 ObjError.CodigoError = -1;
                 ObjError.MensajeError = Ex.Message;
+                if (ObjConnection != null) { ObjConnection.Close(); }
+                throw;
             }
         }
 
@@ -1313,8 +1321,8 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
                 else
                     retVal= false;
 
-                // This is only reached on success. If ExecuteReader throws, the connection opened
-                // above is left for the garbage collector to reclaim.
+                // This is only reached on success. If ExecuteReader throws, the catch closes the
+                // connection.
                 ObjConnection.Close();
 
                 if (ObjConnection.State != ConnectionState.Closed) { ObjConnection.Close(); }
@@ -1324,10 +1332,11 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
             }
             catch (Exception Ex)
             {
-                // Unlike the other methods, this one rethrows instead of calling setError. A
+                // Like Actualizacion, this one rethrows instead of calling setError. A
                 // failed duplicate check therefore stops the caller rather than quietly reading as
                 // "not repeated". Only the message is kept; the original exception type and stack
                 // are lost.
+                if (ObjConnection != null) { ObjConnection.Close(); }
                 throw new Exception(Ex.Message);
             }
         }

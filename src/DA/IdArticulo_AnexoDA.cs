@@ -76,6 +76,10 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 							cmd.CommandText = "sp_IdArticulo_AnexoUpdate";
 							cmd.CommandType = System.Data.CommandType.StoredProcedure;
 						}
+						else if (tipoConexion == Tipos.ACCESS)
+						{
+							cmd.CommandText = "UPDATE [IdArticulo_Anexo] SET [IdCatalogo] = @IdCatalogo, [IdArticulo] = @IdArticulo, [IdArticulo_Anexo] = @IdArticulo_Anexo WHERE [IdCatalogo] = @IdCatalogo AND [IdArticulo] = @IdArticulo AND [IdArticulo_Anexo] = @IdArticulo_Anexo";
+						}
 						cmd.AgregarParametro("@IdCatalogo", idarticulo_anexo.IdCatalogo);
 						cmd.AgregarParametro("@IdArticulo", idarticulo_anexo.IdArticulo);
 						cmd.AgregarParametro("@IdArticulo_Anexo", idarticulo_anexo.IdArticulo_Anexo);
@@ -368,6 +372,10 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
 						{
 							cmd.CommandText = "sp_IdArticulo_AnexoLoadDynamically";
 							cmd.CommandType = System.Data.CommandType.StoredProcedure;
+						}
+						else if (tipoConexion == Tipos.ACCESS)
+						{
+							cmd.CommandText = "SELECT [IdCatalogo], [IdArticulo], [IdArticulo_Anexo] FROM [IdArticulo_Anexo] WHERE (@IdCatalogo IS NULL OR [IdCatalogo] = @IdCatalogo) AND (@IdArticulo IS NULL OR [IdArticulo] = @IdArticulo) AND (@IdArticulo_Anexo IS NULL OR [IdArticulo_Anexo] = @IdArticulo_Anexo)";
 						}
 						// A null argument is sent explicitly as DBNull.Value rather than passed on
 						// as null.

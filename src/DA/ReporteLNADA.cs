@@ -19,11 +19,11 @@ namespace Alpha.CargaMasiva.Net.DAL.DA
             {
                 // The previous annex is copied into anexoLNAanterior before anexoLNA is
                 // overwritten, so the report can show both values. Rows whose annex has not
-                // changed are skipped by "anexo!=anexoLNA".
+                // changed are skipped; ISNULL lets a NULL annex on either side count as a change.
                 cmd.CommandText = @"UPDATE [catarticulos] SET anexoLNAanterior = anexoLNA,
                         tieneLNA = CASE WHEN posicion IS NULL THEN 0 ELSE 1 END, anexoLNA = anexo 
                         FROM catarticulos LEFT JOIN LNAPosicionesRes5 ON ncm = posicion
-                        WHERE IdCatalogo=@IdCatalogo AND anexo!=anexoLNA";
+                        WHERE IdCatalogo=@IdCatalogo AND isnull(anexo,'')!=isnull(anexoLNA,'')";
                 cmd.Parameters.AddWithValue("@IdCatalogo", idCatalogo);
                 cmd.ExecuteNonQuery();
             }

@@ -283,11 +283,11 @@ right(ListaIntervencionesNCM.IntervencionesNCM,len(ListaIntervencionesNCM.Interv
 Select 
 case when [052] = '*' THEN ',Seguridad Electrica' else '' end + 
 case when [019] IS NULL THEN '' else ',Reintegros' END +
-CASE WHEN EXISTS(SELECT * FROM {1}.dbo.LNAPosicionesRes5 AS l WHERE
+CASE WHEN EXISTS(SELECT * FROM {2}.dbo.LNAPosicionesRes5 AS l WHERE
 l.posicion=(posicion_arancelaria)) THEN ',LNA' ELSE '' END +
-CASE WHEN EXISTS(SELECT * FROM {1}.dbo.DJCP AS d WHERE left(d.ncm,10)=left(POSICION_ARANCELARIA,10)) THEN ',DJCP' ELSE '' END +
-CASE WHEN EXISTS(SELECT * FROM {1}.dbo.NCM_DUMPING AS nd WHERE nd.ncm=POSICION_ARANCELARIA) THEN ',Dumping' ELSE '' END +
-CASE WHEN EXISTS(SELECT * FROM {1}.dbo.NCM_BienDeCapital AS bk WHERE bk.ncm=POSICION_ARANCELARIA) THEN ',Bien de Capital' ELSE '' END as IntervencionesNCM 
+CASE WHEN EXISTS(SELECT * FROM {2}.dbo.DJCP AS d WHERE left(d.ncm,10)=left(POSICION_ARANCELARIA,10)) THEN ',DJCP' ELSE '' END +
+CASE WHEN EXISTS(SELECT * FROM {2}.dbo.NCM_DUMPING AS nd WHERE nd.ncm=POSICION_ARANCELARIA) THEN ',Dumping' ELSE '' END +
+CASE WHEN EXISTS(SELECT * FROM {2}.dbo.NCM_BienDeCapital AS bk WHERE bk.ncm=POSICION_ARANCELARIA) THEN ',Bien de Capital' ELSE '' END as IntervencionesNCM 
 from ncm where posicion_arancelaria = s.ncm ) as ListaIntervencionesNCM)
 ,
                 Case WHEN BK.NCM is not null then '*' END as BDCapital,

@@ -848,11 +848,12 @@ from ncm where posicion_arancelaria = c.ncm ) as ListaIntervencionesNCM)
         }
         /// <summary>
         /// Wraps selectByCatalogo, copying each article as Icarticulos_vista_resultado. top follows
-        /// the same rule of 0 or less meaning all rows.
+        /// the same rule of 0 or less meaning all rows. Returns null when selectByCatalogo does.
         /// </summary>
         public List<Icarticulos_vista_resultado> selectByCatalogo_Icarticulos_vista_resultado(string idCatalogo, int top)
         {
             List<catarticulos> pl = selectByCatalogo(idCatalogo,top);
+            if (pl == null) return null;
             List<Icarticulos_vista_resultado> temp = new List<Icarticulos_vista_resultado>();
 
             foreach (catarticulos d in pl)
@@ -1022,11 +1023,11 @@ Case WHEN BK.NCM is not null then '*' END as BDCapital
                         string nombreCatalogos, nombreNcm;
                         getNombresDb(out nombreCatalogos, out nombreNcm);
 
-                        // The LNA and chas columns are returned as '' so loadcatarticulos finds
-                        // them. The LNA join does not feed any column. In T-SQL,
+                        // The LNA, chas, intervention and BDCapital columns are returned as '' so
+                        // loadcatarticulos finds them. The LNA join does not feed any column. In T-SQL,
                         // SUBSTRING(c.ncm,0,11) yields the first 10 characters, because position 0
                         // counts toward the length.
-                        command.CommandText = @"SELECT c.*,LNA='',chas=''
+                        command.CommandText = @"SELECT c.*,LNA='',chas='',intervencionesUsuario='',intervencionesNCM='',BDCapital=''
                     FROM {0}.dbo.[catarticulos] AS c 
                     left join {1}.dbo.LNAPosicionesRes5 L on L.posicion COLLATE DATABASE_DEFAULT= SUBSTRING(c.ncm,0,11) COLLATE DATABASE_DEFAULT
                     WHERE ncm=@ncm";

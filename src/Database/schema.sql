@@ -1083,7 +1083,7 @@ BEGIN
 END
 GO
 
--- Without @IdDescripcion (Actualizacion sends none) the description of the catalogue and
+-- Without @IdDescripcion the description of the catalogue and
 -- article pair is rewritten.
 CREATE PROCEDURE sp_Desripcion_AnexoUpdate
     @IdDescripcion int = NULL,
@@ -1106,7 +1106,7 @@ BEGIN
 END
 GO
 
--- Without @IdDescripcion (Actualizacion) the rows of the catalogue and article pair are deleted,
+-- Without @IdDescripcion the rows of the catalogue and article pair are deleted,
 -- only those with that description when one is given.
 CREATE PROCEDURE sp_Desripcion_AnexoDelete
     @IdDescripcion int = NULL,

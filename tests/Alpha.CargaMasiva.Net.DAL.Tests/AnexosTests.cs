@@ -73,12 +73,16 @@ namespace Alpha.CargaMasiva.Net.DAL.Tests
             Assert.True(da.existeRegistroRepetido(Cat, Art, "fija"));
             Assert.False(da.existeRegistroRepetido(Cat, Art, "otra"));
 
+            // Update and delete reach only the row of the key, not the other one of the pair.
+            d.IdDescripcion = da.selectByIdCatalogoIdArticulo(Cat, Art).Single().IdDescripcion;
+            da.insert(new Desripcion_Anexo { IdCatalogo = Cat, IdArticulo = Art, Descripcion_Anexo = "fija" });
             d.Descripcion_Anexo = "otra";
             da.Actualizacion(d, TipoActualizacion.Actualizar);
-            Assert.Equal("otra", da.selectByIdCatalogoIdArticulo(Cat, Art).Single().Descripcion_Anexo);
+            Assert.Equal(new[] { "fija", "otra" }, da.selectByIdCatalogoIdArticulo(Cat, Art).Select(x => x.Descripcion_Anexo).OrderBy(x => x));
 
             da.Actualizacion(d, TipoActualizacion.Eliminar);
             Assert.False(da.existeRegistroRepetido(Cat, Art, "otra"));
+            Assert.True(da.existeRegistroRepetido(Cat, Art, "fija"));
         }
 
         [Fact]
@@ -166,7 +170,7 @@ namespace Alpha.CargaMasiva.Net.DAL.Tests
             Assert.Null(dd.create(0, null, Art, "x"));
             Assert.Null(dd.selectById(-5));
             Assert.Equal(0, dd.update(new Desripcion_Anexo { IdDescripcion = -5, IdCatalogo = Cat, IdArticulo = Art }));
-            dd.Actualizacion(new Desripcion_Anexo { IdCatalogo = Cat, IdArticulo = Art }, (TipoActualizacion)99);
+            Assert.Throws<Exception>(() => dd.Actualizacion(new Desripcion_Anexo { IdCatalogo = Cat, IdArticulo = Art }, (TipoActualizacion)99));
             Assert.Empty(dd.selectByIdArticulo(Art));
 
             var di = SqlFactoryDA.getIdArticulo_AnexoDA();

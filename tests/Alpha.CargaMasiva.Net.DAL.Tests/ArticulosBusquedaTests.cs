@@ -35,6 +35,8 @@ namespace Alpha.CargaMasiva.Net.DAL.Tests
             Assert.Equal(new[] { "B1" }, Da.selectByCatalogo(cat, 1).Select(a => a.IDARTICULO));
             Assert.Equal(new[] { "B1", "B2", "B3" }, Da.selectByCatalogo("#" + conj).Select(a => a.IDARTICULO));
             Assert.Equal(new[] { "B1", "B2" }, Ids(Da.selectByCatalogo_Icarticulos_vista_resultado(cat, 0)));
+            // Without a catalogue the query fails: null, as selectByCatalogo gives.
+            Assert.Null(Da.selectByCatalogo_Icarticulos_vista_resultado(null, 0));
         }
 
         [Fact]
@@ -98,6 +100,7 @@ namespace Alpha.CargaMasiva.Net.DAL.Tests
             Assert.Equal(3.0, l[0].Cantidad);
             Assert.Equal(3, Da.BusquedaArticulosCatalogoPorNcmYNroArt(null, p, null).Count);
             Assert.Equal(new[] { "P1", "Q1" }, Da.BusquedaArticulosCatalogoPorNcmYNroArt(cat, "", "1").Select(a => a.IDARTICULO).OrderBy(a => a));
+            Assert.Equal(new[] { "P1", "P2", "P3" }, Da.selectByNcm(p).Select(a => a.IDARTICULO).OrderBy(a => a));
         }
 
         [Fact]

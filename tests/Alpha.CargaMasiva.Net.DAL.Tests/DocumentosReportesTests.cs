@@ -237,16 +237,19 @@ namespace Alpha.CargaMasiva.Net.DAL.Tests
             NuevoArticulo(cat, "A1", pos, u, "1");          // annex 1 becomes 2
             NuevoArticulo(cat, "A2", pos, u, "2", "2");     // unchanged
             NuevoArticulo(cat, "A3", Parte1() + ".001A");   // no licence
+            NuevoArticulo(cat, "A4", pos, u);               // never refreshed: annex 2
+            NuevoArticulo(cat, "A5", Parte1() + ".001A", u, "3"); // licence gone: no annex
 
             var cambios = da.ArticulosConCambios(cat);
-            var f = Assert.Single(cambios);
-            Assert.Equal("A1", f.IdArticulo);
+            Assert.Equal(new[] { "A1", "A4", "A5" }, cambios.Select(x => x.IdArticulo));
+            Assert.Equal(new[] { "2", "No tiene LNA", "No tiene LNA", "3" }, new[] { cambios[1].AnexoActual, cambios[1].AnexoAnterior, cambios[2].AnexoActual, cambios[2].AnexoAnterior });
+            var f = cambios[0];
             Assert.Equal("2", f.AnexoActual);
             Assert.Equal("1", f.AnexoAnterior);
             Assert.Equal("Kilogramo", f.Unidad);
             Assert.Equal(pos, f.Nomenclador);
 
-            Assert.Equal(new[] { "A1", "A2" }, da.Articulos(cat).Select(x => x.IdArticulo));
+            Assert.Equal(new[] { "A1", "A2", "A4", "A5" }, da.Articulos(cat).Select(x => x.IdArticulo));
         }
 
         [Fact]
