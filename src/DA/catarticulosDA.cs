@@ -1984,7 +1984,7 @@ Case WHEN BK.NCM is not null then '*' END as BDCapital
             {
                 if (form.getID() == -1)
                 {
-                    string id2 = form.getID2().ToString();
+                    form.getID2();
                     return selectAll();
                 }
                 else
